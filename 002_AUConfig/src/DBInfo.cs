@@ -1,0 +1,8 @@
+namespace AUConfig
+{
+    public class DBInfo
+    {
+        public string DatabaseServerName { get; set; }
+        public string DatabaseName { get; set; }
+    }
+}
