@@ -1,0 +1,1 @@
+<%@ Application Inherits="AlertUpdate.MvcApplication" Language="C#" %>
