@@ -7,7 +7,7 @@ site=$(cd "${1:-$here/src}" && pwd)
 port=${2:-8080}
 run=$(mktemp -d)
 export NTLM_USER_FILE=${NTLM_USER_FILE:-$here/../stubs/ntlm_users}
-trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
+trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"; exit' EXIT TERM INT
 python3 "$here/../stubs/tds_server.py" &
 cat > "$run/nginx.conf" <<CONF
 pid $run/nginx.pid;
@@ -31,4 +31,5 @@ http {
 CONF
 cd "$site"
 fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:$((port + 1)) &
-nginx -c "$run/nginx.conf" -g 'daemon off;'
+nginx -c "$run/nginx.conf" -g 'daemon off;' &
+wait

@@ -75,8 +75,7 @@ def rows_reply(cursor):
 
 def read_rpc(data):
     """Statement and named values of an sp_executesql call."""
-    pos = struct.unpack_from("<I", data)[0] + 4  # ALL_HEADERS, then 0xFFFF, proc id, flags
-    pos += 6
+    pos = struct.unpack_from("<I", data)[0] + 6  # ALL_HEADERS, then 0xFFFF, proc id, flags
     values = []
     while pos < len(data):
         length = data[pos]
