@@ -4,14 +4,17 @@ using System;
 using System.Collections.Generic;
 using System.Web.Configuration;
 using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Tests.InstallerLast", "Tests")]
 
 namespace Tests
 {
@@ -65,6 +68,16 @@ namespace Tests
             Process.Start("kill", host.Id.ToString()).WaitForExit();
             host.WaitForExit(10000);
             Directory.Delete(Site, true);
+        }
+    }
+
+    /// AUConfig's Install saves a mapped configuration file, after which Mono reloads this process's
+    /// appSettings from the test host's own configuration file: the installer's tests run last.
+    public class InstallerLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName.EndsWith(".InstallerTests"));
         }
     }
 
