@@ -21,20 +21,31 @@ namespace Microsoft.Web.Administration
         internal readonly XElement Element;
         internal ConfigurationElement(XElement element) { Element = element; }
 
+        XAttribute Attribute(string attributeName)
+        {
+            return Element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, attributeName, StringComparison.OrdinalIgnoreCase));
+        }
+
         public object GetAttributeValue(string attributeName)
         {
-            XAttribute found = Element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, attributeName, StringComparison.OrdinalIgnoreCase));
+            XAttribute found = Attribute(attributeName);
             return found == null ? null : found.Value;
         }
 
         public void SetAttributeValue(string attributeName, object value)
         {
-            XAttribute found = Element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, attributeName, StringComparison.OrdinalIgnoreCase));
+            XAttribute found = Attribute(attributeName);
             string text = value is bool ? value.ToString().ToLowerInvariant() : Convert.ToString(value, CultureInfo.InvariantCulture);
             if (found != null)
                 found.Value = text;
             else
                 Element.SetAttributeValue(attributeName, text);
+        }
+
+        /// The child element of the given name whose key attribute holds the value, or null.
+        internal static XElement Keyed(XElement parent, string name, string key, string value)
+        {
+            return parent.Elements(name).FirstOrDefault(e => (string)e.Attribute(key) == value);
         }
 
         internal XElement Child(string name)
@@ -134,7 +145,7 @@ namespace Microsoft.Web.Administration
 
         public VirtualDirectory this[string path]
         {
-            get { return element.Elements("virtualDirectory").Where(e => (string)e.Attribute("path") == path).Select(e => new VirtualDirectory(e)).FirstOrDefault(); }
+            get { XElement e = ConfigurationElement.Keyed(element, "virtualDirectory", "path", path); return e == null ? null : new VirtualDirectory(e); }
         }
     }
 
@@ -154,7 +165,7 @@ namespace Microsoft.Web.Administration
 
         public Application this[string path]
         {
-            get { return element.Elements("application").Where(e => (string)e.Attribute("path") == path).Select(e => new Application(e)).FirstOrDefault(); }
+            get { XElement e = ConfigurationElement.Keyed(element, "application", "path", path); return e == null ? null : new Application(e); }
         }
 
         public Application Add(string path, string physicalPath)
@@ -186,7 +197,7 @@ namespace Microsoft.Web.Administration
 
         public Site this[string name]
         {
-            get { return element.Elements("site").Where(e => (string)e.Attribute("name") == name).Select(e => new Site(e)).FirstOrDefault(); }
+            get { XElement e = ConfigurationElement.Keyed(element, "site", "name", name); return e == null ? null : new Site(e); }
         }
     }
 
