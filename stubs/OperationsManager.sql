@@ -26,10 +26,10 @@ INSERT INTO RuleView VALUES
  ('1c7d3e33-0000-4000-8000-000000000003', 'Contoso.Windows.ServiceStopped.Alert', 'Service Stopped Alert (Deprecated)', 'Alert',
   'Alerts when a service stops', 1, '0a5b1c11-0000-4000-8000-000000000001', '0b6c2d22-0000-4000-8000-000000000001', 'ENU'),
  ('1c7d3e33-0000-4000-8000-000000000004', 'Contoso.Sql.BackupFailed.Alert', NULL, 'Alert',
-  'Alerts when a backup fails', 1, '0a5b1c11-0000-4000-8000-000000000002', '0b6c2d22-0000-4000-8000-000000000002', 'ENU');
+  'Alerts when a backup fails', 1, '0a5b1c11-0000-4000-8000-000000000002', '0b6c2d22-0000-4000-8000-000000000002', NULL);
 INSERT INTO MonitorView VALUES
  ('2d8e4f44-0000-4000-8000-000000000001', 'Contoso.Sql.DatabaseStatus.Monitor', 'Database Status', 'AvailabilityHealth',
-  'Checks that the database is online', 1, '0a5b1c11-0000-4000-8000-000000000002', '0b6c2d22-0000-4000-8000-000000000002', 'ENU');
+  'Checks that the database is online', 1, '0a5b1c11-0000-4000-8000-000000000002', '0b6c2d22-0000-4000-8000-000000000002', NULL);
 INSERT INTO ResolutionStateView VALUES ('New', 0), ('Closed', 255);
 INSERT INTO DerivedManagedTypes VALUES
  ('3e9f5a55-0000-4000-8000-000000000001', 'D0B32736-5344-2FCC-74B3-F72DC64EF572'),

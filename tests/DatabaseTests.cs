@@ -26,6 +26,7 @@ namespace Tests
         [Fact]
         public void GetWorkflowsSQLListsRulesAndMonitorsNamedByFullNameWithoutDisplayName()
         {
+            // the rule without DisplayName and the monitor have no language code of their own
             List<Workflow> workflows = Workflow.GetWorkflowsSQL();
             Assert.Equal(5, workflows.Count);
             Assert.Equal("Contoso.Sql.BackupFailed.Alert", workflows.Single(w => w.iD == Rule).Name);

@@ -70,6 +70,10 @@ namespace Tests
             Assert.Contains("Connector already present.", Install("Passw0rd!"));
             Assert.Single(new ManagementGroup("scom01").GetConnectorFrameworkAdministration().GetMonitoringConnectors());
             Assert.Single(new ServerManager().ApplicationPools);
+
+            IISWork.ResetWebsite();
+            Assert.Empty(new ServerManager().ApplicationPools);
+            IISWork.ResetWebsite();
         }
 
         [Fact]
@@ -116,6 +120,15 @@ namespace Tests
             Assert.Null(scom.Element("Alert").Attribute("ConnectorId"));
 
             Assert.Equal("", RemoveAUC());
+
+            // the pool and the connector left by an earlier run, without the application
+            iis.Element("system.applicationHost").Element("applicationPools").Add(new XElement("add", new XAttribute("name", "AlertUpdateAppPool")));
+            iis.Save(iisConfig);
+            scom.Add(new XElement("Connector", new XAttribute("Id", ConnectorId), new XAttribute("Initialized", true)));
+            scom.Save(scomState);
+            Assert.Equal("", RemoveAUC());
+            Assert.Empty(XElement.Load(iisConfig).Descendants("applicationPools").Elements());
+            Assert.Empty(XElement.Load(scomState).Elements("Connector"));
         }
     }
 }

@@ -115,8 +115,11 @@ namespace AUConfig
         {
             var mgr = new ServerManager();
             ApplicationPool myAppPool = mgr.ApplicationPools["AlertUpdateAppPool"];
-            mgr.ApplicationPools.Remove(myAppPool);
-            mgr.CommitChanges();
+            if (myAppPool != null)
+            {
+                mgr.ApplicationPools.Remove(myAppPool);
+                mgr.CommitChanges();
+            }
 
         }
 

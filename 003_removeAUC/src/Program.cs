@@ -50,7 +50,10 @@ namespace removeAUC
             Site site = serverManager.Sites["Default Web Site"];
 
             Application app = site.Applications["/AlertUpdate"];
-            site.Applications.Remove(app);
+            if (app != null)
+            {
+                site.Applications.Remove(app);
+            }
 
             serverManager.CommitChanges();
         }
