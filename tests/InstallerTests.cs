@@ -50,7 +50,7 @@ namespace Tests
         [Fact]
         public void InstallSetsUpThePoolTheSiteItsConfigAndTheConnector()
         {
-            File.Copy(Path.Combine(SiteFixture.Root, "001_AlertUpdate/src/Web.config"), Path.Combine(dir, "wwwroot/AlertUpdate/Web.config"));
+            File.Copy(Path.Combine(SiteFixture.Root, "AlertUpdate/Web.config"), Path.Combine(dir, "wwwroot/AlertUpdate/Web.config"));
             string status = Install("Passw0rd!");
             Assert.EndsWith("Resolution state created.", status.Trim());
 
@@ -85,7 +85,7 @@ namespace Tests
 
         static string RemoveAUC()
         {
-            var start = new ProcessStartInfo("mono", SiteFixture.Root + "/003_removeAUC/src/bin/removeAUC.exe") { UseShellExecute = false, RedirectStandardOutput = true };
+            var start = new ProcessStartInfo("mono", SiteFixture.Root + "/removeAUC/bin/removeAUC.exe") { UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process p = Process.Start(start))
             {

@@ -28,7 +28,7 @@ namespace Tests
 
         public SiteFixture()
         {
-            string src = Path.Combine(Root, "001_AlertUpdate/src");
+            string src = Path.Combine(Root, "AlertUpdate");
             foreach (string file in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
             {
                 string relative = file.Substring(src.Length + 1);
@@ -40,7 +40,7 @@ namespace Tests
             string webConfig = Path.Combine(Site, "Web.config");
             File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("\"127.0.0.1\"", "\"127.0.0.1," + TdsPort + "\""));
 
-            var start = new ProcessStartInfo("bash", Root + "/001_AlertUpdate/start-site.sh " + Site + " " + Port) { UseShellExecute = false };
+            var start = new ProcessStartInfo("bash", Root + "/start-site.sh " + Site + " " + Port) { UseShellExecute = false };
             start.EnvironmentVariables["TDS_PORT"] = TdsPort;
             host = Process.Start(start);
             Environment.SetEnvironmentVariable("NTLM_USER_FILE", Root + "/stubs/ntlm_users");
@@ -90,7 +90,7 @@ namespace Tests
         public static string ConfigurationFile()
         {
             string path = Path.GetFullPath(WebConfigurationManager.AppSettings["ConfigurationFilePath"]);
-            File.Copy(Path.Combine(SiteFixture.Root, "001_AlertUpdate/src/App_Data/ConnectorConfig.json"), path, true);
+            File.Copy(Path.Combine(SiteFixture.Root, "AlertUpdate/App_Data/ConnectorConfig.json"), path, true);
             return path;
         }
 

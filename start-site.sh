@@ -1,14 +1,14 @@
 #!/usr/bin/env bash
 # Starts the site on 127.0.0.1 the way IIS would host it here: nginx in front of
 # fastcgi-mono-server4, with the SQL Server stand-in (stubs/tds_server.py) first.
-# Usage: 001_AlertUpdate/start-site.sh [site root] [port]   (build the solution first)
+# Usage: ./start-site.sh [site root] [port]   (build the solution first)
 here=$(cd "$(dirname "$0")" && pwd)
-site=$(cd "${1:-$here/src}" && pwd)
+site=$(cd "${1:-$here/AlertUpdate}" && pwd)
 port=${2:-8080}
 run=$(mktemp -d)
-export NTLM_USER_FILE=${NTLM_USER_FILE:-$here/../stubs/ntlm_users}
+export NTLM_USER_FILE=${NTLM_USER_FILE:-$here/stubs/ntlm_users}
 trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"; exit' EXIT TERM INT
-python3 "$here/../stubs/tds_server.py" &
+python3 "$here/stubs/tds_server.py" &
 cat > "$run/nginx.conf" <<CONF
 pid $run/nginx.pid;
 error_log $run/error.log;
