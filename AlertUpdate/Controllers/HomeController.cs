@@ -19,8 +19,8 @@ namespace AlertUpdate.Controllers
         {
             if ((Session["CheckStatus"] as Quarovel).LicenseValid)
             {
-                List<Workflow> deserializeRSS = Workflow.GetWorkflowsSQL();
-                return View(deserializeRSS);
+                List<Workflow> workflows = Workflow.GetWorkflowsSQL();
+                return View(workflows);
             }
             else
             {
@@ -38,18 +38,18 @@ namespace AlertUpdate.Controllers
                 {
                     string filename = WebConfigurationManager.AppSettings["ConfigurationFilePath"];
                     var myJsonString = System.IO.File.ReadAllText(string.Format(CultureInfo.InvariantCulture, filename));
-                    RootObject deserializeRSS = JsonConvert.DeserializeObject<RootObject>(myJsonString);
-                    deserializeRSS.selectedID = id;
-                    deserializeRSS.workflowType = workflowType;
+                    RootObject deserializeJSON = JsonConvert.DeserializeObject<RootObject>(myJsonString);
+                    deserializeJSON.selectedID = id;
+                    deserializeJSON.workflowType = workflowType;
                     if (id.Contains(","))
                     {
-                        return PartialView("GetMultiSelectedWorkflows", deserializeRSS);
+                        return PartialView("GetMultiSelectedWorkflows", deserializeJSON);
                     }
                     else
                     {
-                        deserializeRSS.Resolutions = Resolution.GetResolutionStateSQL();
+                        deserializeJSON.Resolutions = Resolution.GetResolutionStateSQL();
                         List<ScomObjects> scomgroups = ScomObjects.GetGroupsSQL();
-                        foreach (AlertUpdate.Models.AlertSource x in deserializeRSS.ConnectorConfig.AlertSources.AlertSource)
+                        foreach (AlertUpdate.Models.AlertSource x in deserializeJSON.ConnectorConfig.AlertSources.AlertSource)
                         {
                             foreach (AlertUpdate.Models.Property props in x.PropertiesToModify.Property)
                             {
@@ -60,7 +60,7 @@ namespace AlertUpdate.Controllers
                                 }
                             }
                         }
-                        return PartialView("GetSelectedWorkflows", deserializeRSS);
+                        return PartialView("GetSelectedWorkflows", deserializeJSON);
                     }
                 }
                 else
@@ -91,14 +91,14 @@ namespace AlertUpdate.Controllers
         {
             if ((Session["CheckStatus"] as Quarovel).LicenseValid)
             {
-                List<Workflow> deserializeRSS = Workflow.GetWorkflowsSQL();
+                List<Workflow> workflows = Workflow.GetWorkflowsSQL();
                 List<Workflow> select = new List<Workflow>();
                 string filename = WebConfigurationManager.AppSettings["ConfigurationFilePath"];
                 var myJsonString = System.IO.File.ReadAllText(string.Format(CultureInfo.InvariantCulture, filename));
                 RootObject deserializeJSON = JsonConvert.DeserializeObject<RootObject>(myJsonString);
                 foreach (Models.AlertSource aslist in deserializeJSON.ConnectorConfig.AlertSources.AlertSource)
                 {
-                    foreach (Workflow source in deserializeRSS)
+                    foreach (Workflow source in workflows)
                     {
                         if (source.iD == aslist.Id)
                         {
@@ -122,21 +122,21 @@ namespace AlertUpdate.Controllers
                 FixedAlertSource deleteInfo = new FixedAlertSource();
                 deleteInfo.SelectedID = id;
                 deleteInfo.propNumber = propNumber;
-                RootObject deserializeRSS = FixedAlertSource.GetRootJson();
-                foreach (AlertUpdate.Models.AlertSource resources in deserializeRSS.ConnectorConfig.AlertSources.AlertSource)
+                RootObject deserializeJSON = FixedAlertSource.GetRootJson();
+                foreach (AlertUpdate.Models.AlertSource resources in deserializeJSON.ConnectorConfig.AlertSources.AlertSource)
                 {
                     if (resources.Id == deleteInfo.SelectedID)
                     {
                         if (resources.PropertiesToModify.Property.Count == 1)
                         {
-                            deserializeRSS.ConnectorConfig.AlertSources.AlertSource.Remove(resources);
-                            FixedAlertSource.WriteRootJson(deserializeRSS);
+                            deserializeJSON.ConnectorConfig.AlertSources.AlertSource.Remove(resources);
+                            FixedAlertSource.WriteRootJson(deserializeJSON);
                             break;
                         }
                         else
                         {
                             resources.PropertiesToModify.Property.RemoveAt(Convert.ToInt32(propNumber));
-                            FixedAlertSource.WriteRootJson(deserializeRSS);
+                            FixedAlertSource.WriteRootJson(deserializeJSON);
 
                         }
                     }
@@ -219,8 +219,8 @@ namespace AlertUpdate.Controllers
                 editInfo.EditpropNumber = propNumber;
                 editInfo.EditTargetObjectsList = FixedAlertSource.GetTargetObjects();
                 editInfo.EditCustomFieldsList = FixedAlertSource.GetCustomFields();
-                RootObject deserializeRSS = FixedAlertSource.GetRootJson();
-                foreach (AlertUpdate.Models.AlertSource resources in deserializeRSS.ConnectorConfig.AlertSources.AlertSource)
+                RootObject deserializeJSON = FixedAlertSource.GetRootJson();
+                foreach (AlertUpdate.Models.AlertSource resources in deserializeJSON.ConnectorConfig.AlertSources.AlertSource)
                 {
                     if (resources.Id == editInfo.EditSelectedID)
                     {
