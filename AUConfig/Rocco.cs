@@ -41,13 +41,13 @@ namespace AUConfig
 
         public static void CreateEventLog(string eventInfo)
         {
-            string sLog = "AlertUpdateConfig";
-            string sevntSource = "Application";
+            string eventSource = "AlertUpdateConfig";
+            string eventLog = "Application";
 
-            if (!EventLog.SourceExists(sLog))
-                EventLog.CreateEventSource(sLog, sevntSource);
+            if (!EventLog.SourceExists(eventSource))
+                EventLog.CreateEventSource(eventSource, eventLog);
 
-            EventLog.WriteEntry(sLog, eventInfo, EventLogEntryType.Information, 411);
+            EventLog.WriteEntry(eventSource, eventInfo, EventLogEntryType.Information, 411);
         }
 
 
