@@ -70,7 +70,7 @@ namespace AUConfig
 
             //'Create path to physical location folder on server for AlertUpdate
             Site default_web_site = mgr.Sites["Default Web Site"];
-            string physical_path_to_alertupdate = Environment.ExpandEnvironmentVariables(mgr.Sites["Default Web Site"].Applications["/"].VirtualDirectories["/"].PhysicalPath) + @"\AlertUpdate";
+            string physical_path_to_alertupdate = Environment.ExpandEnvironmentVariables(default_web_site.Applications["/"].VirtualDirectories["/"].PhysicalPath) + @"\AlertUpdate";
             Application my_app1 = default_web_site.Applications.Add("/AlertUpdate", physical_path_to_alertupdate);
 
             my_app1.ApplicationPoolName = myAppPoolName;

@@ -136,7 +136,6 @@ namespace AlertUpdate.Models
         public static RootObject DoWork(FixedAlertSource fixedAlertSource, RootObject jsonOutput)
         {
             List<Property> newProperty = new List<Property>();
-            List<AlertSource> AlertSources = new List<AlertSource>();
 
             if ((from p in jsonOutput.ConnectorConfig.AlertSources.AlertSource where p.Id == fixedAlertSource.SelectedID select p).Count() == 0)
             {
@@ -154,7 +153,6 @@ namespace AlertUpdate.Models
                 PropertiesToModify props = new PropertiesToModify() { Property = newProperty };
 
                 addAlertSource.PropertiesToModify = props;
-                AlertSources.Add(addAlertSource);
                 jsonOutput.ConnectorConfig.AlertSources.AlertSource.Add(addAlertSource);
 
             }
